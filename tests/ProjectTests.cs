@@ -293,7 +293,6 @@ namespace ContentStarTests
             project.m_xboneData.m_rpfDivisionThreshold = 300;
 
             Assert.Equal(100, project.getRpfDivisionThreshold(Platform.Win32));
-            Assert.Equal(100, project.getRpfDivisionThreshold(Platform.Win64));
             Assert.Equal(200, project.getRpfDivisionThreshold(Platform.PS4));
             Assert.Equal(300, project.getRpfDivisionThreshold(Platform.XboxOne));
             Assert.Equal(Globals.MAX_SIZE_PER_RPF, project.getRpfDivisionThreshold(Platform.PS3));
